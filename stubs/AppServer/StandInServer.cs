@@ -69,14 +69,18 @@ namespace AppServer
         }
 
         /// <summary>
-        /// Deja de escuchar y corta las conexiones: sus sesiones se pierden.
+        /// Deja de escuchar y corta las conexiones con un reset: sus sesiones se pierden.
         /// </summary>
         public void Stop()
         {
             listener.Stop();
             lock (connections)
             {
-                connections.ForEach(c => c.Close());
+                connections.ForEach(c =>
+                {
+                    c.LingerState = new LingerOption(true, 0);
+                    c.Close();
+                });
                 connections.Clear();
             }
         }
@@ -151,6 +155,13 @@ namespace AppServer
                 catch (Exception e) when (e is IOException || e is ObjectDisposedException)
                 {
                     // Conexión cortada por Stop o por el cliente
+                }
+                finally
+                {
+                    lock (connections)
+                    {
+                        connections.Remove(client);
+                    }
                 }
             }
         }
