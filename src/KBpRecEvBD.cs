@@ -621,8 +621,8 @@ namespace KBpRecEvBD
         /// Rebuilds the channel from the endpoint values saved by Set_Appserver, then replays the
         /// last ProgramLogin input. The contract requires a session, so a new channel starts a new
         /// server session with no user, and the login must run again before the call is retried. A
-        /// return of 1 is treated here as a failed login and raised as a COMException carrying the
-        /// server's text. This works only after both Set_Appserver and ProgramLogin have run once
+        /// return of 0 is a failed login and is raised as a COMException carrying the server's
+        /// text. This works only after both Set_Appserver and ProgramLogin have run once
         /// on this instance.
         /// </summary>
         private void InicializaServer()
@@ -630,7 +630,7 @@ namespace KBpRecEvBD
 
             Set_Appserver(g_valueA, g_valueB);
 
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 0)
             {
                 throw new COMException(g_Txterror);
             }

@@ -1,0 +1,51 @@
+using System.Runtime.InteropServices;
+using Xunit;
+
+namespace KBpRecEvBD.Tests
+{
+    public class ReconnectTests : ServerTest
+    {
+        public ReconnectTests()
+        {
+            Login("ana", out _, out _);
+        }
+
+        /// <summary>
+        /// Stops the server and starts it again on the same port: its sessions are gone.
+        /// </summary>
+        private void Restart()
+        {
+            server.Stop();
+            server.Start();
+        }
+
+        [Fact]
+        public void LostConnectionIsReopenedAndLoggedInAgainWhereTheCodeRetries()
+        {
+            object owner = null;
+            component.AS_ApplyUpdates("Clientes", new object[] { "r1" }, 0, out _, ref owner);
+            Restart();
+
+            object parameters = null;
+            Assert.Equal(new object[] { "r1" }, (object[])component.AS_GetRecords("Clientes", -1, out int recsOut, 0, "", ref parameters, ref owner));
+            Assert.Equal(2, server.Sessions.Count);
+
+            Restart();
+            COMException lost = Assert.Throws<COMException>(() => component.Generic(new object[] { "a" }, out _));
+            Assert.Contains("El tiempo de inactividad ha sido superado", lost.Message);
+        }
+
+        [Fact]
+        public void DisposeClosesTheChannelAndAbortsAFaultedOne()
+        {
+            component.Dispose();
+            Assert.Contains("ObjectDisposedException", Assert.Throws<COMException>(() => component.Generic(new object[] { "a" }, out _)).Message);
+
+            component.Set_Appserver("127.0.0.1", server.Port.ToString());
+            component.ProgramLogin(new object[] { "ana" }, out _, out _);
+            Restart();
+            Assert.Throws<COMException>(() => component.Generic(new object[] { "a" }, out _));
+            component.Dispose();
+        }
+    }
+}
