@@ -42,7 +42,7 @@ namespace KBpRecEvBD.Tests
             Assert.Contains("ObjectDisposedException", Assert.Throws<COMException>(() => component.Generic(new object[] { "a" }, out _)).Message);
 
             component.Set_Appserver("127.0.0.1", server.Port.ToString());
-            component.ProgramLogin(new object[] { "ana" }, out _, out _);
+            Login("ana", out _, out _);
             Restart();
             Assert.Throws<COMException>(() => component.Generic(new object[] { "a" }, out _));
             component.Dispose();
