@@ -33,6 +33,10 @@ namespace KBpRecEvBD.Tests
             Restart();
             COMException lost = Assert.Throws<COMException>(() => component.Generic(new object[] { "a" }, out _));
             Assert.Contains("El tiempo de inactividad ha sido superado", lost.Message);
+
+            // Sin servidor el login repetido falla, y la llamada no se reintenta
+            server.Stop();
+            Assert.Throws<COMException>(() => component.AS_GetProviderNames());
         }
 
         [Fact]
