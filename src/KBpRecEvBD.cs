@@ -68,22 +68,10 @@ namespace KBpRecEvBD
                     return data_out;
                 }
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                //Obtener datos de la capa de servicio
-                data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                //Acción cuando es nulo: nada, retorna DBNull
-                if (data_out == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return data_out;
-                }
-
+                //El servidor pudo aplicar el delta: no se envía de nuevo
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -594,19 +582,10 @@ namespace KBpRecEvBD
 
                   return pBlRetorno;
               }
-              catch (TimeoutException)
+              catch (TimeoutException e)
               {
-                  InicializaServer();
-                  object[] xParams = (object[])pDataIN;
-                  object[] pData_Out;
-
-                  //Obtener datos de la capa de servicio
-                  int pBlRetorno = com.EjecutarSQL(xParams, out pData_Out, out pStError);
-
-                  //Dar retorno al cliente
-                  pDataOUT = pData_Out;
-
-                  return pBlRetorno;
+                  //El servidor pudo ejecutar la sentencia: no se ejecuta de nuevo
+                  throw new COMException(e.GetType().FullName + "  " + Message);
               }
               catch (Exception e)
               {

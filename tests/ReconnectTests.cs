@@ -40,6 +40,26 @@ namespace KBpRecEvBD.Tests
         }
 
         [Fact]
+        public void TimeoutAfterTheServerAppliedTheDeltaIsRaisedAndNotSentAgain()
+        {
+            ShortenTimeout();
+            server.Delay = 3000;
+            object owner = null;
+            COMException timeout = Assert.Throws<COMException>(() => component.AS_ApplyUpdates("Clientes", new object[] { "r1" }, 0, out _, ref owner));
+            Assert.Contains("TimeoutException", timeout.Message);
+            Assert.Single(server.Providers["Clientes"].Records);
+        }
+
+        [Fact]
+        public void TimeoutAfterTheServerRanTheSqlIsRaisedAndNotRunAgain()
+        {
+            ShortenTimeout();
+            server.Delay = 3000;
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => component.EjecutarSQL(new object[] { "delete" }, out _, out _)).Message);
+            Assert.Single(server.Sessions);
+        }
+
+        [Fact]
         public void DisposeClosesTheChannelAndAbortsAFaultedOne()
         {
             component.Dispose();

@@ -1,4 +1,6 @@
 using System;
+using System.Reflection;
+using System.ServiceModel;
 using AppServer;
 
 namespace KBpRecEvBD.Tests
@@ -23,6 +25,15 @@ namespace KBpRecEvBD.Tests
         protected int Login(string user, out object dataOut, out string error)
         {
             return component.ProgramLogin(new object[] { user, "clave" }, out dataOut, out error);
+        }
+
+        /// <summary>
+        /// Acorta a un segundo el plazo de las llamadas del canal actual, que es de un minuto.
+        /// </summary>
+        protected void ShortenTimeout()
+        {
+            object channel = typeof(KBpRecEv).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
+            ((IContextChannel)channel).OperationTimeout = TimeSpan.FromSeconds(1);
         }
 
         public void Dispose()

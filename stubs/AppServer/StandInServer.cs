@@ -48,6 +48,11 @@ namespace AppServer
         public int Port { get; private set; }
 
         /// <summary>
+        /// Milisegundos de espera tras atender cada mensaje y antes de responder.
+        /// </summary>
+        public int Delay;
+
+        /// <summary>
         /// Port 0 toma un puerto libre al iniciar.
         /// </summary>
         public StandInServer(int port, string[] providers)
@@ -140,6 +145,7 @@ namespace AppServer
                             case 0x06: // sized envelope
                                 Message request = encoder.ReadMessage(new ArraySegment<byte>(Read(stream, ReadSize(stream))), buffers);
                                 ArraySegment<byte> reply = encoder.WriteMessage(Dispatch(service, request), int.MaxValue, buffers);
+                                Thread.Sleep(Delay);
                                 stream.WriteByte(0x06);
                                 WriteSize(stream, reply.Count);
                                 stream.Write(reply.Array, reply.Offset, reply.Count);
