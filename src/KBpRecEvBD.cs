@@ -639,6 +639,12 @@ namespace KBpRecEvBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            //Descartar el canal anterior
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
+
             //Configurar
             com = new ServiceWrapper<IKBpRecEvWCF>(valueA, valueB).Channel;
         }
