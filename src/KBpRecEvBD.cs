@@ -92,7 +92,7 @@ namespace KBpRecEvBD
             //Crear parámetros para suplir los parametros esperados por la lgoica
             object[] pParams;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 pParams = (object[])Params;
             }
