@@ -153,20 +153,20 @@ namespace KBpRecEvBD
         public object AS_DataRequest(string ProviderName, object Data)
         {
             //Si Data es DBNull, crear un arreglo con un elemento en blanco
-            object[] Data_1;
+            object[] pData;
             if (! (Data is DBNull) )
             {
-                Data_1 = (object[])Data;
+                pData = (object[])Data;
             }
             else
             {
-                Data_1 = new object[1];
-                Data_1[0] = string.Empty;
+                pData = new object[1];
+                pData[0] = string.Empty;
             }
 
             try
             {
-                return com.AS_DataRequest(ProviderName, Data_1);
+                return com.AS_DataRequest(ProviderName, pData);
             }
             catch (FaultException e)
             {
@@ -176,7 +176,7 @@ namespace KBpRecEvBD
             {
                 InicializaServer();
 
-                return com.AS_DataRequest(ProviderName, Data_1);
+                return com.AS_DataRequest(ProviderName, pData);
             }
             catch (TimeoutException e)
             {
