@@ -492,9 +492,7 @@ namespace KBpRecEvBD
                 object[] xParams = (object[])pDataIN;
 
                 //Obtener datos de la capa de servicio
-                int pBlRetorno = com.GenerarRMT(xParams);
-
-                return pBlRetorno;
+                return com.GenerarRMT(xParams);
             }
 
 
