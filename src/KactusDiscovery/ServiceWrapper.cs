@@ -10,12 +10,11 @@ namespace KactusDiscovery
         private ChannelFactory<T> factory;
 
         /// <summary>
-        /// valueA es el nombre del servidor y valueB su puerto. La dirección termina en el nombre
-        /// del contrato sin su I inicial.
+        /// La dirección termina en el nombre del contrato sin su I inicial.
         /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            string address = "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1);
+            string address = "net.tcp://" + host + ":" + port + "/" + typeof(T).Name.Substring(1);
             factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(address));
         }
 
